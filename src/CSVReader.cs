@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -234,7 +235,8 @@ namespace Itfdm
 
         /// <summary>
         /// Strips every character except digits, '-' and '.', so "12 %" reads as 12; an empty or
-        /// unparsable remainder gives NaN. Parsing uses the current culture.
+        /// unparsable remainder gives NaN. Parsing uses the invariant culture, so '.' is the decimal
+        /// point on every system.
         /// </summary>
         public static double TransformValue(string v)
         {
@@ -251,7 +253,7 @@ namespace Itfdm
                 }
             }
 
-            if (!double.TryParse(v, out value))
+            if (!double.TryParse(v, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
             {
                 return double.NaN;
             }

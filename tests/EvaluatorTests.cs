@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -61,6 +62,16 @@ namespace Itfdm.Tests
             NormalizedCSV n = new NormalizedCSV(csv);
 
             Assert.Equal(12, NormalizedCSV.TransformValue("12 %"));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, NormalizedCSV.TransformValue("1.5"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             Assert.True(double.IsNaN(n.NEntries[new T2<string, string>("Beta", "Price")]));
             Assert.True(double.IsNaN(n.NEntries[new T2<string, string>("Alpha", "Size")]));
 
