@@ -275,9 +275,8 @@ namespace Itfdm
 
             Chart = null;
             CartesianChart c = new CartesianChart();
-            // Labels are looked up by plotted coordinate. Two entries at the same point make
-            // Dictionary.Add throw, and that includes an alternative sitting on the nadir or ideal
-            // point.
+            // Labels are looked up by plotted coordinate. Points at the same coordinate share one
+            // label that names them all, including the nadir or ideal point.
             Dictionary<T2<double, double>, string> labels = new Dictionary<T2<double, double>, string>();
             ChartValues<ObservablePoint> bestPos = new ChartValues<ObservablePoint>();
             ObservablePoint np = new ObservablePoint(ed.NadirPoint.Y[0], ed.NadirPoint.X[0]);
@@ -299,7 +298,8 @@ namespace Itfdm
                     double x = ed.Results[alt].X[0];
                     double y = ed.Results[alt].Y[0];
                     var ovp = new ObservablePoint(y, x);
-                    labels.Add(new T2<double, double>(y, x), alt);
+                    var key = new T2<double, double>(y, x);
+                    labels[key] = labels.ContainsKey(key) ? labels[key] + ", " + alt : alt;
                     bestPos.Add(ovp);
 
                     // Because of the swapped plotting, avg_x sums Y values and avg_y sums X
