@@ -504,12 +504,12 @@ namespace Itfdm
         }
 
         /// <summary>
-        /// current stays null until a file is loaded, so tab switches before that do nothing. After
-        /// that, the charts are redrawn on every switch.
+        /// Tab switches do nothing until a file is loaded. After that, the charts are redrawn on
+        /// every switch.
         /// </summary>
         private void TabControl_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
         {
-            if (current == null)
+            if (!file_opened)
             {
                 return;
             }
@@ -530,7 +530,7 @@ namespace Itfdm
 
         private void CoordinateDG_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (current == null)
+            if (!file_opened)
             {
                 return;
             }
