@@ -145,6 +145,7 @@ namespace Itfdm
                 return;
             }
             IEvaluator evaluator = new EucideanEvaluator();
+            euclidean = evaluator.Eval(csv);
 
             // Every candidate starts as a row in the options grid. The Shown flags of these rows
             // then decide what all three views include.
@@ -155,8 +156,6 @@ namespace Itfdm
                 cbis.Add(new CoordBoxItem(c));
             }
             CoordinateDG.ItemsSource = cbis;
-
-            euclidean = evaluator.Eval(csv);
 
             bool ShowDataLabels = showNamesBox.IsChecked == true ? true : false;
             bool cwn = CoordsWithNamesBox.IsChecked == true ? true : false;
