@@ -260,8 +260,8 @@ namespace Itfdm
         }
 
         /// <summary>
-        /// Rebuilds the scatter chart. Points are plotted as (Y, X), with threat on the horizontal
-        /// axis, and the nadir and ideal points come first.
+        /// Rebuilds the scatter chart. Points are plotted as (Y, X), with opportunity on the
+        /// horizontal axis, and the nadir and ideal points come first.
         /// </summary>
         private void DrawChart(bool ShowDataLabels, bool cwn)
         {
