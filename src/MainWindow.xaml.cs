@@ -106,12 +106,12 @@ namespace Itfdm
             for (int i = 0; i < vals.Count; i++)
             {
                 var val = vals[i];
-                double th = Math.Round(ed.Results[val.Item1].Y[0], 2);
-                double opp = Math.Round(ed.Results[val.Item1].X[0], 2);
-                double opp2 = Math.Round(val.Item2, 3);
+                double opportunity = Math.Round(ed.Results[val.Item1].Y[0], 2);
+                double threat = Math.Round(ed.Results[val.Item1].X[0], 2);
+                double distance = Math.Round(val.Item2, 3);
                 // Rank is the 1-based position in the sorted list, so it counts only shown
                 // alternatives.
-                TabViewItem item = new TabViewItem(val.Item1, th, opp, opp2, i + 1);
+                TabViewItem item = new TabViewItem(val.Item1, opportunity, threat, distance, i + 1);
                 items.Add(item);
             }
 
