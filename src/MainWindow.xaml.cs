@@ -313,7 +313,7 @@ namespace Itfdm
             
             c.Series.Add(spos);
 
-            Axis ay = new Axis
+            Axis opportunityAxis = new Axis
             {
                 Title = "Opportunity",
                 Separator = new LiveCharts.Wpf.Separator()
@@ -322,7 +322,7 @@ namespace Itfdm
                 }
             };
 
-            Axis ax = new Axis
+            Axis threatAxis = new Axis
             {
                 Title = "Threat",
                 Separator = new LiveCharts.Wpf.Separator()
@@ -357,8 +357,8 @@ namespace Itfdm
 
                     // The section on the opportunity axis marks the average opportunity, and the
                     // one on the threat axis marks the average threat.
-                    ay.Sections.Add(sec);
-                    ax.Sections.Add(sec2);
+                    opportunityAxis.Sections.Add(sec);
+                    threatAxis.Sections.Add(sec2);
                 }
 
                 
@@ -396,8 +396,8 @@ namespace Itfdm
 
             // The opportunity axis goes on X and the threat axis on Y, to match the (Y, X) point
             // order used above.
-            c.AxisX.Add(ay);
-            c.AxisY.Add(ax);
+            c.AxisX.Add(opportunityAxis);
+            c.AxisY.Add(threatAxis);
 
             // A white background keeps PNG screenshots from being transparent.
             c.Background = Brushes.White;
