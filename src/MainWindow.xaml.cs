@@ -59,8 +59,6 @@ namespace Itfdm
 
             file_opened = false;
             refresh_list = false;
-            CultureInfo ci = System.Globalization.CultureInfo.InstalledUICulture;
-
         }
 
         private void ShowTabView()
@@ -343,8 +341,8 @@ namespace Itfdm
                     AxisSection sec = new AxisSection();
                     AxisSection sec2 = new AxisSection();
 
-                    sec.Value = (double)avg_x;
-                    sec2.Value = (double)avg_y;
+                    sec.Value = avg_x;
+                    sec2.Value = avg_y;
 
                     sec.ToolTip = "Average Opportunity";
                     sec2.ToolTip = "Average Thread";
