@@ -407,16 +407,13 @@ namespace Itfdm
         {
             X = new List<double>();
             Y = new List<double>();
-            double tmp;
             foreach (var xx in x)
             {
-                tmp = xx;
-                X.Add(tmp);
+                X.Add(xx);
             }
             foreach (var yy in y)
             {
-                tmp = yy;
-                Y.Add(tmp);
+                Y.Add(yy);
             }
         }
     }
