@@ -102,9 +102,9 @@ namespace Itfdm
         /// </summary>
         static int countChar(string s, char c)
         {
-            int z = s.Length;
-            int q = s.Replace(c.ToString(), "").Length;
-            return z - q;
+            int length = s.Length;
+            int lengthWithout = s.Replace(c.ToString(), "").Length;
+            return length - lengthWithout;
         }
 
     }
